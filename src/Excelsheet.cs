@@ -163,8 +163,9 @@ namespace CuttingLinkLocalizer
         /// </summary>
         public void ExcelClose()
         {
+            // Dispose, unlike Close, does nothing to a document that a catch above already closed.
             if (this.document != null)
-                this.document.Close();
+                this.document.Dispose();
         }
     }
 
