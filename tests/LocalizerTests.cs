@@ -99,7 +99,7 @@ namespace CuttingLinkLocalizer.Tests
         [InlineData("fr-FR", false, "de")]      // no en column either: column F
         public void ColumnFollowsTheUICulture(string culture, bool withEnglish, string expected)
         {
-            string[] columns = withEnglish ? new[] { "ja", "de", "zh-CN", "zh-TW", "en" } : new[] { "ja", "de", "zh-CN", "zh-TW" };
+            string[] columns = new[] { "ja", "de", "zh-CN", "zh-TW", "en" }.Take(withEnglish ? 5 : 4).ToArray();
             Dictionary<string, object> cells = new Dictionary<string, object> { ["D5"] = "key" };
             for (int i = 0; i < columns.Length; i++)
             {
