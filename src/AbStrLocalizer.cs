@@ -208,7 +208,7 @@ namespace CuttingLinkLocalizer
                         checkLangText = obj.JPLoad(getValueText);
 
                         //ハッシュテーブルにValueをセットしていく
-                        msgKey.Add(getRangeText, checkLangText);
+                        msgKey[getRangeText] = checkLangText;
                         cnt++;
                     }
 
@@ -232,7 +232,7 @@ namespace CuttingLinkLocalizer
                         checkLangText = obj.MultiLoad(getValueText);
 
                         //ハッシュテーブルにValueをセットしていく
-                        msgKey.Add(getRangeText, checkLangText);
+                        msgKey[getRangeText] = checkLangText;
                         cnt++;
                     }
 
@@ -269,13 +269,13 @@ namespace CuttingLinkLocalizer
         /// <param name="msgTable"></param>
         public void getAllString(Dictionary<string, string> msgTable)
         {
-            // Existing entries in the caller's dictionary are discarded. A null value in msgKey
-            // would make ToString throw here.
+            // Existing entries in the caller's dictionary are discarded. A key whose value cell
+            // was empty is passed on with a null value.
             msgTable.Clear();
 
             foreach (DictionaryEntry entry in this.msgKey)
             {
-                msgTable.Add(entry.Key.ToString(), entry.Value.ToString());
+                msgTable.Add(entry.Key.ToString(), entry.Value?.ToString());
             }
         }
 

@@ -142,6 +142,12 @@ namespace CuttingLinkLocalizer.Tests
 
             Assert.Equal(new[] { "ConfirmExit", "FileNotFound", "Saved" }, all.Keys.OrderBy(k => k));
             Assert.Equal("Do you want to exit?", all["ConfirmExit"]);
+
+            // A key whose value cell is empty comes with no value, and the rows after it still come.
+            localizer = Localizer("en-US");
+            localizer.setLocalizeID(Book(new Dictionary<string, object> { ["F2"] = "en", ["D5"] = "empty", ["D6"] = "key", ["F6"] = "value" }), "Literal");
+            localizer.getAllString(all);
+            Assert.Equal(new Dictionary<string, string> { ["empty"] = null, ["key"] = "value" }, all);
         }
 
         [Theory]
