@@ -64,8 +64,7 @@ namespace CuttingLinkLocalizer
 
                     if (theCell.DataType != null)
                     {
-                        var cellvalue = theCell.DataType.Value;
-                        switch (cellvalue)
+                        switch (theCell.DataType.Value)
                         {
                             case CellValues.SharedString: //文字の場合
                                                     //SharedStringTablePartの取得
@@ -120,8 +119,7 @@ namespace CuttingLinkLocalizer
 
                     if (theCell.DataType != null)
                     {
-                        var cellvalue = theCell.DataType.Value;
-                        switch (cellvalue)
+                        switch (theCell.DataType.Value)
                         {
                             case CellValues.SharedString: //文字の場合
                                                     //SharedStringTablePartの取得
