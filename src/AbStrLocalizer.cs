@@ -23,7 +23,6 @@ namespace CuttingLinkLocalizer
             langID = "";
             twoLangID = "";
             msgKey = new Hashtable();
-            msgKey.Clear();
         }
 
         public void getLang()
